@@ -1,0 +1,15 @@
+using ServiceContract;
+
+namespace WhisperClient;
+
+/// <summary>
+/// Member order matches the native vtable slots that iRpcClient_proxy reads.
+/// </summary>
+interface iRpcClient
+{
+	void cancelRequest();
+	void anonEvaluation(in Token machine);
+	void newUser(in NewUserRequest messageBody);
+	void passwordReset(in PasswordResetRequest messageBody);
+	void verifyMail(in VerifyMailRequest messageBody);
+}
