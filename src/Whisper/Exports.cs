@@ -7,7 +7,7 @@ using ComLight;
 
 namespace Whisper
 {
-	static class Exports
+	public static class Exports
 	{
 		/// <summary>
 		/// EntryPoint uses nameof, so renaming the C# method also renames the export it binds to.

@@ -55,7 +55,7 @@ namespace Whisper
 		/// The options blob is freed right after the call, so native code must not keep the
 		/// pointer.
 		/// </summary>
-		public static void transcribeFile(this iWhisperTranscribe wt, in InputFileOptions fileOptions, string path, iTextSink sinkManaged, TranscribeOptions options)
+		public static void transcribeFile(this iWhisperTranscribe wt, in InputFileOptions fileOptions, string path, ViewModels.iTextDestination sinkManaged, TranscribeOptions options)
 		{
 			var sink = new Transcribe.TextSinkConsumer(sinkManaged);
 			using (var blob = OptionsWrite.write(options))

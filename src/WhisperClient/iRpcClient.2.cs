@@ -36,16 +36,8 @@ namespace WhisperClient
     /// iRpcClientEvents.
     /// </summary>
     [ComInterface("8623f8ea-5b97-4562-83b8-dfd3d026e676", eMarshalDirection.ToManaged)]
-    public interface iRpcClient: IDisposable
+    public partial interface iRpcClient: IDisposable
     {
-        void newUser(in NewUserRequest messageBody);
-        void passwordReset(in PasswordResetRequest messageBody);
-        void verifyMail(in VerifyMailRequest messageBody);
-        /// <summary>
-        /// Cancels the request that is in progress, if any.
-        /// </summary>
-        void cancelRequest();
-        void anonEvaluation(in Token machine);
     }
 
     public struct NewUserResponse
@@ -73,21 +65,7 @@ namespace WhisperClient
     /// and failures.
     /// </summary>
     [ComInterface("4983506a-a286-4f8b-a196-21e28aafa0ec", eMarshalDirection.ToNative)]
-    public interface iRpcClientEvents
+    public partial interface iRpcClientEvents
     {
-        void newUser(in NewUserResponse messageBody);
-        void passwordReset(in PasswordResetResponse messageBody);
-        void verifyMail(in VerifyMailResponse messageBody);
-        /// <summary>
-        /// Hands over the client once connected, so requests are made only after this call.
-        /// </summary>
-        void connected(iRpcClient client);
-        /// <summary>
-        /// hr is an HRESULT; requestFailed covers one request, while connectionFailed means the
-        /// connection itself failed.
-        /// </summary>
-        void requestFailed(int hr, [MarshalAs(UnmanagedType.LPWStr)] string message);
-        void connectionFailed(int hr, [MarshalAs(UnmanagedType.LPWStr)] string message);
-        void anonEvaluation([ReadStream] System.IO.Stream license);
     }
 }

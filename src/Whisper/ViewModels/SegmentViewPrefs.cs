@@ -1,0 +1,6 @@
+namespace Whisper.ViewModels
+{
+	public sealed class SegmentViewPrefs
+	{
+	}
+}
