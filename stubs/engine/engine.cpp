@@ -21,7 +21,7 @@ constexpr HRESULT E_NOINTERFACE = (HRESULT)0x80004002;
 constexpr HRESULT E_ACCESSDENIED = (HRESULT)0x80070005;
 constexpr HRESULT E_INVALIDARG = (HRESULT)0x80070057;
 constexpr HRESULT E_FILENOTFOUND = (HRESULT)0x80070002;	// HRESULT_FROM_WIN32( ERROR_FILE_NOT_FOUND )
-#define CHECK( hr ) { const HRESULT __hr = ( hr ); if( __hr < 0 ) return __hr; }
+#define CHECK( hr ) { const HRESULT hrChecked = ( hr ); if( hrChecked < 0 ) return hrChecked; }
 
 struct GUID { uint32_t a; uint16_t b, c; uint8_t d[ 8 ]; };
 
