@@ -54,13 +54,14 @@ namespace Whisper
 					if (i == 0)
 						break;
 					Rectangle intersectRec = Rectangle.Intersect(taskBar, windowRec);
+					Rectangle screenBounds = Screen.FromRectangle(taskBar).Bounds;
 					// Moves along the axis where the overlap is partial; a window fully inside the
 					// bar moves on both axes.
 					if (intersectRec.Width < window.Width || taskBar.Contains(windowRec))
 					{
-						// A bar at the left edge pushes the window right; any other bar pushes it
-						// left.
-						if (taskBar.Left == 0)
+						// A bar at its screen's left edge pushes the window right; any other bar
+						// pushes it left.
+						if (taskBar.Left == screenBounds.Left)
 						{
 							window.Left += intersectRec.Width;
 						}
@@ -71,7 +72,7 @@ namespace Whisper
 					}
 					if (intersectRec.Height < window.Height || taskBar.Contains(windowRec))
 					{
-						if (taskBar.Top == 0)
+						if (taskBar.Top == screenBounds.Top)
 						{
 							window.Top += intersectRec.Height;
 						}

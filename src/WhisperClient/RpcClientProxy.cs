@@ -56,9 +56,17 @@ namespace WhisperClient
 			var ses = client;
 			var msg = new NewUserRequest { mail = mail };
 			// Register the pending request before sending, so a reply arriving during the native
-			// call finds it; otherwise completeRequest would throw.
+			// call finds it; otherwise completeRequest would throw. A send that throws frees it.
 			var task = createRequest<NewUserResponse>();
-			ses.newUser(in msg);
+			try
+			{
+				ses.newUser(in msg);
+			}
+			catch
+			{
+				Interlocked.Exchange(ref pending, null);
+				throw;
+			}
 			return task;
 		}
 
@@ -75,7 +83,15 @@ namespace WhisperClient
 				password = password,
 			};
 			var task = createRequest<PasswordResetResponse>();
-			ses.passwordReset(in msg);
+			try
+			{
+				ses.passwordReset(in msg);
+			}
+			catch
+			{
+				Interlocked.Exchange(ref pending, null);
+				throw;
+			}
 			return task;
 		}
 
@@ -91,7 +107,15 @@ namespace WhisperClient
 				token = token,
 			};
 			var task = createRequest<VerifyMailResponse>();
-			ses.verifyMail(in msg);
+			try
+			{
+				ses.verifyMail(in msg);
+			}
+			catch
+			{
+				Interlocked.Exchange(ref pending, null);
+				throw;
+			}
 			return task;
 		}
 
