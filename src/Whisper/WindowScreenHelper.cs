@@ -45,6 +45,7 @@ namespace Whisper
 			foreach (Rectangle taskBar in GetTaskBarLocationPerScreen())
 			{
 				Rectangle windowRec = new Rectangle((int)window.Left, (int)window.Top, (int)window.Width, (int)window.Height);
+				Rectangle screenBounds = Screen.FromRectangle(taskBar).Bounds;
 				// Caps the nudging at 24 passes so a window that cannot clear a taskbar never
 				// loops forever.
 				int i = 25;
@@ -54,7 +55,6 @@ namespace Whisper
 					if (i == 0)
 						break;
 					Rectangle intersectRec = Rectangle.Intersect(taskBar, windowRec);
-					Rectangle screenBounds = Screen.FromRectangle(taskBar).Bounds;
 					// Moves along the axis where the overlap is partial; a window fully inside the
 					// bar moves on both axes.
 					if (intersectRec.Width < window.Width || taskBar.Contains(windowRec))
