@@ -100,7 +100,7 @@ namespace Whisper
 					// A null pointer or zero count leaves the result empty rather than failing.
 					if (tracks != IntPtr.Zero && tracksCount > 0)
 					{
-						result = cf(tracks, tracksCount);
+						result = copyTracks(tracks, tracksCount);
 					}
 					return 0;
 				}

@@ -27,7 +27,7 @@ namespace Whisper
 		/// <summary>
 		/// Copies the native records, whose strings live only while the callback runs.
 		/// </summary>
-		private static unsafe iAudioTrack[] cf(IntPtr tracks, int tracksCount)
+		private static unsafe iAudioTrack[] copyTracks(IntPtr tracks, int tracksCount)
 		{
 			var records = new ReadOnlySpan<AudioTrackInterop>((void*)tracks, tracksCount);
 			var result = new iAudioTrack[tracksCount];
