@@ -105,39 +105,39 @@ namespace Whisper
 					// Widths of the strips reserved on the left, top, right and bottom; for
 					// example bounds 1920 wide with a working area of 1850 starting at 70 give 70
 					// on the left and 0 on the right.
-					int num = Math.Abs(Math.Abs(screen.Bounds.Left) - Math.Abs(screen.WorkingArea.Left));
-					int num2 = Math.Abs(Math.Abs(screen.Bounds.Top) - Math.Abs(screen.WorkingArea.Top));
-					int num3 = screen.Bounds.Width - num - screen.WorkingArea.Width;
-					int num4 = screen.Bounds.Height - num2 - screen.WorkingArea.Height;
+					int leftStrip = Math.Abs(Math.Abs(screen.Bounds.Left) - Math.Abs(screen.WorkingArea.Left));
+					int topStrip = Math.Abs(Math.Abs(screen.Bounds.Top) - Math.Abs(screen.WorkingArea.Top));
+					int rightStrip = screen.Bounds.Width - leftStrip - screen.WorkingArea.Width;
+					int bottomStrip = screen.Bounds.Height - topStrip - screen.WorkingArea.Height;
 					// Only the first non-empty side is kept, checked in the order left, right,
 					// top, bottom.
-					if (num > 0)
+					if (leftStrip > 0)
 					{
 						rectangle.X = screen.Bounds.Left;
 						rectangle.Y = screen.Bounds.Top;
-						rectangle.Width = num;
+						rectangle.Width = leftStrip;
 						rectangle.Height = screen.Bounds.Height;
 					}
-					else if (num3 > 0)
+					else if (rightStrip > 0)
 					{
 						rectangle.X = screen.WorkingArea.Right;
 						rectangle.Y = screen.Bounds.Top;
-						rectangle.Width = num3;
+						rectangle.Width = rightStrip;
 						rectangle.Height = screen.Bounds.Height;
 					}
-					else if (num2 > 0)
+					else if (topStrip > 0)
 					{
 						rectangle.X = screen.WorkingArea.Left;
 						rectangle.Y = screen.Bounds.Top;
 						rectangle.Width = screen.WorkingArea.Width;
-						rectangle.Height = num2;
+						rectangle.Height = topStrip;
 					}
-					else if (num4 > 0)
+					else if (bottomStrip > 0)
 					{
 						rectangle.X = screen.WorkingArea.Left;
 						rectangle.Y = screen.WorkingArea.Bottom;
 						rectangle.Width = screen.WorkingArea.Width;
-						rectangle.Height = num4;
+						rectangle.Height = bottomStrip;
 					}
 					list.Add(rectangle);
 				}
