@@ -12,7 +12,7 @@ namespace Whisper
 		/// <summary>
 		/// EntryPoint uses nameof, so renaming the C# method also renames the export it binds to.
 		/// </summary>
-		[DllImport("Whisper.amd64.dll", EntryPoint = nameof(createFactory))]
+		[DllImport(dll, EntryPoint = nameof(createFactory))]
 		private static extern int createFactory([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "Whisper.WhisperFactoryMarshal")] out iWhisperFactory factory);
 
 		/// <summary>
@@ -30,19 +30,19 @@ namespace Whisper
 		/// <summary>
 		/// Convert a BGR color to HSV form.
 		/// </summary>
-		[DllImport("Whisper.amd64.dll", EntryPoint = nameof(hsvFromRgb))]
+		[DllImport(dll, EntryPoint = nameof(hsvFromRgb))]
 		internal static extern Vector3 hsvFromRgb(uint bgr);
 
 		/// <summary>
 		/// Linear HSV interpolate.
 		/// </summary>
-		[DllImport("Whisper.amd64.dll", EntryPoint = nameof(hsvInterpolate))]
+		[DllImport(dll, EntryPoint = nameof(hsvInterpolate))]
 		internal static extern Vector3 hsvInterpolate(Vector3 a, Vector3 b, float amount);
 
 		/// <summary>
 		/// Convert an HSV color to BGR.
 		/// </summary>
-		[DllImport("Whisper.amd64.dll", EntryPoint = nameof(rgbFromHsv))]
+		[DllImport(dll, EntryPoint = nameof(rgbFromHsv))]
 		internal static extern uint rgbFromHsv(Vector3 hsv);
 
 		internal const eMarshalDirection impl = eMarshalDirection.eMethods;
