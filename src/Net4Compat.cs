@@ -153,7 +153,7 @@ public static class Net4Compat
 		where TValue : class
 	{
 		// An existing value is kept, not replaced.
-		if (table.TryGetValue(key, out TValue existing))
+		if (table.TryGetValue(key, out _))
 			return;
 		table.Add(key, value);
 	}
@@ -179,7 +179,6 @@ public static class Net4Compat
 	public static string[] Split(this string str, char c, StringSplitOptions options)
 	{
 		// .NET Framework's Split has no single-char overload taking options.
-		char[] separators = new char[] { c };
-		return str.Split(separators, options);
+		return str.Split(new char[] { c }, options);
 	}
 }

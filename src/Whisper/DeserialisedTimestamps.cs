@@ -56,7 +56,7 @@ namespace Whisper
 		int IReadOnlyCollection<WordTiming>.Count
 			=> length;
 
-		private System.Collections.Generic.IEnumerator<WordTiming> enumerate()
+		private IEnumerator<WordTiming> enumerate()
 		{
 			for (int i = 0; i < length; ++i)
 			{

@@ -36,8 +36,7 @@ namespace Whisper
 			Span<byte> bytes = stackalloc byte[4];
 			encoding.GetBytes(id, bytes);
 
-			uint packed = BinaryPrimitives.ReadUInt32LittleEndian(bytes);
-			return packed;
+			return BinaryPrimitives.ReadUInt32LittleEndian(bytes);
 		}
 	}
 }

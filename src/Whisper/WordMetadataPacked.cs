@@ -64,9 +64,7 @@ namespace Whisper
 			string tokens = MiscUtils.pluralString(countTokens, "token");
 			// Centiseconds times 10 gives milliseconds.
 			int dur = durationText * 10;
-			int start = startText;
-			float prob = probabilityText;
-			return $"{tokens}: {dur}ms from {start / 100.0}s, prob {prob}";
+			return $"{tokens}: {dur}ms from {startText / 100.0}s, prob {probabilityText}";
 		}
 	}
 }
